@@ -15,7 +15,7 @@ public record struct Vector2(float x, float y)
 
 public record struct Vector3(float x, float y, float z)
 {
-    public Vector3 normalized => this * (1 / MathF.Sqrt(x * x + y * y + z * z));
+    public Vector3 normalized => this * (1 / MathF.Max(MathF.Sqrt(x * x + y * y + z * z), 1e-5f));
     public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => a + b * -1;
     public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
