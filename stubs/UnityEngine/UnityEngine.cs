@@ -191,7 +191,11 @@ public static class Physics2D
             float from = t.position.y;
             t.position = t.position + body.velocity * dt;
             var box = body.GetComponent<BoxCollider2D>();
-            foreach (var other in Engine.Components<BoxCollider2D>().Where(o => box != null && o != box && body.velocity.y <= 0))
+            if (box == null || body.velocity.y > 0)
+            {
+                continue;
+            }
+            foreach (var other in Engine.Components<BoxCollider2D>().Where(o => o != box))
             {
                 Vector3 c = other.transform.position;
                 float top = c.y + other.size.y / 2, half = box.size.y / 2;
