@@ -31,7 +31,7 @@ public class Player : MonoBehaviour
     private bool ChargingLeep;
     private float time_held_down = 0f;
     private bool is_leeping;
-    private float TimeSinceLeep;
+    private float LeepStartTime;
     public SoundManager sound_manager;
     private bool Respawning = false;
 
@@ -103,7 +103,7 @@ public class Player : MonoBehaviour
     void LeepRelease()
     {
         is_leeping = true;
-        TimeSinceLeep = Time.time;
+        LeepStartTime = Time.time;
 
         Vector3 forceDirection;
         if(camera_reference.GetComponent<CameraScript>().looking_down == false)
@@ -239,7 +239,7 @@ public class Player : MonoBehaviour
 
             // The 0.1 s grace keeps the leap from being cancelled on its launch step, while the
             // player still touches the ground.
-            if(is_leeping == true && Time.time - TimeSinceLeep > 0.1)
+            if(is_leeping == true && Time.time - LeepStartTime > 0.1)
             {
                 is_leeping = false;
             }
