@@ -112,10 +112,10 @@ public class Player : MonoBehaviour
         }
         else
         {
-            Vector3 temp = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Vector3 cursor = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             // While looking down the cursor aims in the mirrored view, so its y is reflected about
             // y = -5; a cursor at y = -7 aims at y = -3.
-            forceDirection = new Vector3(temp.x, -10 - temp.y, 0) - transform.position;
+            forceDirection = new Vector3(cursor.x, -10 - cursor.y, 0) - transform.position;
         }
         forceDirection = forceDirection.normalized;
 
