@@ -167,7 +167,7 @@ public static class Physics2D
         {
             // The part [t0, t1] of the segment within the box, an axis at a time.
             float t0 = 0, t1 = 1;
-            Vector2 low = box.transform.position - (Vector3)box.size * 0.5f, high = (Vector3)low + box.size;
+            Vector2 low = box.transform.position - box.size * 0.5f, high = (Vector3)low + box.size;
             foreach (var (o, s, a, b) in new[] { (origin.x, d.x, low.x, high.x), (origin.y, d.y, low.y, high.y) })
             {
                 t0 = MathF.Max(t0, MathF.Min((a - o) / s, (b - o) / s));
